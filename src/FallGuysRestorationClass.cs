@@ -8,6 +8,8 @@ using FallGuysRestoration;
 using TMPro;
 using FG.Common;
 
+[assembly: MelonInfo(typeof(FallGuysRestorationClass), "FallGuysRestoration", "1.0.0", "")]
+
 namespace FallGuysRestoration
 {
     public class FallGuysRestorationClass : MelonMod

@@ -41,12 +41,12 @@ namespace FallGuysRestoration
                 if (arg.StartsWith("-")) { LoggerInstance.Warning("Credential arg found!"); 
                     if (arg.EndsWith(".u"))
                     {
-                        username = arg.Split(new char[] { '-' })[1]; username = username.Split(new char[] { '.' })[0];
+                        username = arg.Substring(1, arg.Length - 3);
                         LoggerInstance.Msg("IGN: " + username);
                     }
                     else if (arg.EndsWith(".p"))
                     {
-                        password = arg.Split(new char[] { '-' })[1]; password = password.Split(new char[] { '.' })[0];
+                        password = arg.Substring(1, arg.Length - 3);
                         LoggerInstance.Msg("PSWD: [CENSORED]");
                     }
                 }
@@ -115,6 +115,7 @@ namespace FallGuysRestoration
         public override void OnSceneWasLoaded(int buildIndex, string sceneName)
         {
             base.OnSceneWasLoaded(buildIndex, sceneName);
+            inGame = false;
             if (sceneName == "MainMenu")
             {
                 menuScreen = UnityEngine.GameObject.Find("Prefab_UI_Menus_TopBar");
@@ -136,9 +137,9 @@ namespace FallGuysRestoration
 
         public async void preload()
         {
-            HttpClient httpClient = new HttpClient();
+            using HttpClient httpClient = new HttpClient();
             httpClient.BaseAddress = new Uri("http://game-server.example/");
-            HttpResponseMessage usernameReq = await httpClient.GetAsync("users/verifyCredentials.php?ign=" + Uri.EscapeDataString(username) + "&pswd=" + Uri.EscapeDataString(password));
+            using HttpResponseMessage usernameReq = await httpClient.GetAsync("users/verifyCredentials.php?ign=" + Uri.EscapeDataString(username) + "&pswd=" + Uri.EscapeDataString(password));
             string usernameRes = await usernameReq.Content.ReadAsStringAsync();
             if (usernameRes == "-1")
             {
@@ -181,13 +182,13 @@ namespace FallGuysRestoration
             UnityEngine.GameObject.Find("FGPartyLoadingRoom").SetActive(false);
             UnityEngine.GameObject.Find("FGPartyButtonGroupMenu").SetActive(false);
 
-            HttpClient httpClient = new HttpClient();
+            using HttpClient httpClient = new HttpClient();
             httpClient.BaseAddress = new Uri("http://game-server.example/");
-            HttpResponseMessage usernameReq = await httpClient.GetAsync("users/getUsername.php?discId=" + daDisc);
+            using HttpResponseMessage usernameReq = await httpClient.GetAsync("users/getUsername.php?discId=" + daDisc);
             string usernameRes = await usernameReq.Content.ReadAsStringAsync();
-            HttpResponseMessage crownsReq = await httpClient.GetAsync("users/getCrownCount.php?discId=" + daDisc + "&dataValue=crowns");
+            using HttpResponseMessage crownsReq = await httpClient.GetAsync("users/getCrownCount.php?discId=" + daDisc + "&dataValue=crowns");
             string crownsRes = await crownsReq.Content.ReadAsStringAsync();
-            HttpResponseMessage kudosReq = await httpClient.GetAsync("users/getCrownCount.php?discId=" + daDisc + "&dataValue=kudos");
+            using HttpResponseMessage kudosReq = await httpClient.GetAsync("users/getCrownCount.php?discId=" + daDisc + "&dataValue=kudos");
             string kudosRes = await kudosReq.Content.ReadAsStringAsync();
             nameTagTxt.text = usernameRes;
             crownsTxt.text = crownsRes;
@@ -238,7 +239,7 @@ namespace FallGuysRestoration
                 daCamera.HandlePlayerCameraControls();
             }
             base.OnUpdate();
-            if ((UnityEngine.Input.GetMouseButtonDown(0) || UnityEngine.Input.GetKeyDown("space") || UnityEngine.Input.GetKeyDown("enter")) && isOnMenu && !isOnRealMenu && UnityEngine.GameObject.Find("Prefab_UI_BootSplash").GetComponent<SlideShowViewModel>()._activeSlideIndex == 3)
+            if ((UnityEngine.Input.GetMouseButtonDown(0) || UnityEngine.Input.GetKeyDown("space") || UnityEngine.Input.GetKeyDown("enter") || UnityEngine.Input.GetKeyDown("return")) && isOnMenu && !isOnRealMenu && UnityEngine.GameObject.Find("Prefab_UI_BootSplash").GetComponent<SlideShowViewModel>()._activeSlideIndex == 3)
             {
                 UnityEngine.GameObject daTitlescreen = UnityEngine.GameObject.Find("Prefab_UI_TitleScreen");
                 daTitlescreen.SetActive(false);

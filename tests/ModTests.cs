@@ -72,6 +72,9 @@ public class ModTests : IClassFixture<GameRun>
         Assert.Contains("IGN: Alice\n", run.output);
         Assert.Contains("PSWD: [CENSORED]", run.output);
         Assert.DoesNotContain("secret", run.output);
+        string dotted = run.Play("-Bob.W.u", "-hunter-2.0.p");
+        Assert.Contains("IGN: Bob.W\n", dotted);
+        Assert.Contains("Name tag: Bob Wobble\n", dotted);
     }
 
     [Fact]
@@ -100,6 +103,7 @@ public class ModTests : IClassFixture<GameRun>
         Assert.Contains("Camera on FallGuy at (0, 67.1, -13.3)", run.output);
         Assert.Contains("IntroCams hidden: True", run.output);
         Assert.Contains("Cursor: Locked, visible: False", run.output);
+        Assert.EndsWith("Left Tip Toe.\n", run.output);
     }
 
     [Fact]

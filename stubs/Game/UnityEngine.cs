@@ -23,6 +23,13 @@ namespace UnityEngine
             return copy;
         }
 
+        // As in Unity, a destroyed GameObject leaves the scene and its components can no longer be used.
+        public static void Destroy(GameObject original)
+        {
+            GameObject.scene.Remove(original);
+            original.transform = null;
+        }
+
         public static T FindObjectOfType<T>() where T : Object
         {
             return GameObject.scene.Where(o => o.activeSelf).Select(o => o.GetComponent<T>()).FirstOrDefault(c => c != null);

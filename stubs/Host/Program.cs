@@ -83,6 +83,14 @@ Console.WriteLine("Camera on " + cameraDirector.desiredCloseTarget?.name + " at 
 Console.WriteLine("IntroCams hidden: " + !introCams.activeSelf);
 Console.WriteLine("Cursor: " + Cursor.lockState + ", visible: " + Cursor.visible);
 
+// The player leaves the level: its objects are destroyed as the next scene loads.
+GameObject.Destroy(fallGuy);
+GameObject.Destroy(cameraDirector.gameObject);
+mod.OnSceneWasLoaded(3, "Lobby");
+mod.OnSceneWasInitialized(3, "Lobby");
+Frame();
+Console.WriteLine("Left Tip Toe.");
+
 FallguyCustomisationHandler PlinthCharacter(string holderName)
 {
     GameObject plinth = new GameObject(holderName + "_Plinth");

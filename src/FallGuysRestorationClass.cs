@@ -28,7 +28,7 @@ namespace FallGuysRestoration
         UnityEngine.GameObject kudosObj;
         public static UnityEngine.Color cachedColor;
         CameraDirector daCamera;
-        public static FallGuysCharacterControllerInput elFunny;
+        public static FallGuysCharacterControllerInput fallGuyInput;
 
         public override void OnApplicationStart()
         {
@@ -87,8 +87,8 @@ namespace FallGuysRestoration
             UnityEngine.GameObject.Find("IntroCams").active = false;
             UnityEngine.GameObject realFallGuy = UnityEngine.Object.Instantiate(bean);
             FallGuysCharacterController controller = realFallGuy.GetComponent<FallGuysCharacterController>();
-            elFunny = realFallGuy.GetComponent<FallGuysCharacterControllerInput>();
-            elFunny.enabled = true;
+            fallGuyInput = realFallGuy.GetComponent<FallGuysCharacterControllerInput>();
+            fallGuyInput.enabled = true;
             var customisation = realFallGuy.GetComponent<FallguyCustomisationHandler>();
             customisation.UpdateBodyColours(cachedColor, cachedColor);
             customisation.UpdateMetallic(0, 0);
@@ -97,9 +97,9 @@ namespace FallGuysRestoration
             controller.Lod = FG.Common.LODs.LodLevel.Lod0;
             controller.name = "FallGuy";
             controller.transform.position = new UnityEngine.Vector3(0, 67.1f, -13.3f);
-            elFunny.BroadcastMessage("Start");
-            elFunny.SetPlayerIndex(0);
-            elFunny.AcceptInput = true;
+            fallGuyInput.BroadcastMessage("Start");
+            fallGuyInput.SetPlayerIndex(0);
+            fallGuyInput.AcceptInput = true;
             UnityEngine.GameObject.Find("Main Camera Brain").SetActive(true);
             daCamera = UnityEngine.Object.FindObjectOfType<CameraDirector>();
             UnityEngine.Cursor.lockState = UnityEngine.CursorLockMode.Locked;
@@ -139,15 +139,15 @@ namespace FallGuysRestoration
         {
             using HttpClient httpClient = new HttpClient();
             httpClient.BaseAddress = new Uri("http://game-server.example/");
-            using HttpResponseMessage usernameReq = await httpClient.GetAsync("users/verifyCredentials.php?ign=" + Uri.EscapeDataString(username) + "&pswd=" + Uri.EscapeDataString(password));
-            string usernameRes = await usernameReq.Content.ReadAsStringAsync();
-            if (usernameRes == "-1")
+            using HttpResponseMessage verifyReq = await httpClient.GetAsync("users/verifyCredentials.php?ign=" + Uri.EscapeDataString(username) + "&pswd=" + Uri.EscapeDataString(password));
+            string verifyRes = await verifyReq.Content.ReadAsStringAsync();
+            if (verifyRes == "-1")
             {
                 LoggerInstance.Error("Failed to log in.\nUsername or password is invalid.");
                 UnityEngine.Application.Quit();
             }
             
-            else if (usernameRes == "Invalid parameters.")
+            else if (verifyRes == "Invalid parameters.")
             {
                 LoggerInstance.Error("No launch arguments?!?!?!");
                 UnityEngine.Application.Quit();
@@ -156,13 +156,13 @@ namespace FallGuysRestoration
             else
             {
                 try {
-                    long.Parse(usernameRes);
+                    long.Parse(verifyRes);
                     LoggerInstance.Msg("Successfully logged in!");
-                    finishLoading(usernameRes);
+                    finishLoading(verifyRes);
                 }
                 catch (Exception ex)
                 {
-                    LoggerInstance.Error("An error occurred logging in!\n\nException: " + ex.Message + "\nServer Response: " + usernameRes);
+                    LoggerInstance.Error("An error occurred logging in!\n\nException: " + ex.Message + "\nServer Response: " + verifyRes);
                     UnityEngine.Application.Quit();
                 }
             }

@@ -197,8 +197,8 @@ namespace FallGuysRestoration
             cachedCrowns = crownsRes;
             cachedKudos = kudosRes;
 
-            Transform daChar = GameObject.Find("CharacterAndPlinthHolder_Main").transform.GetChild(0).transform.GetChild(0);
-            Transform daLockerChar = GameObject.Find("CharacterAndPlinthHolder_LeftSide").transform.GetChild(0).transform.GetChild(0);
+            Transform daChar = GameObject.Find("CharacterAndPlinthHolder_Main").transform.GetChild(0).GetChild(0);
+            Transform daLockerChar = GameObject.Find("CharacterAndPlinthHolder_LeftSide").transform.GetChild(0).GetChild(0);
             UnityEngine.GameObject daLoadingChar = GameObject.Find("LobbyCharacter");
             if (daChar.name == "PB_UI_Character")
             {
@@ -247,7 +247,6 @@ namespace FallGuysRestoration
                 isOnRealMenu = true;
                 LoggerInstance.Msg("Entering *true* main menu");
                 LoggerInstance.Msg("Loading player data...");
-                TMPro.TextMeshProUGUI nameTagTxt = nameTag.GetComponent<TMPro.TextMeshProUGUI>();
                 preload();
             }
         }
